@@ -47,12 +47,18 @@ namespace ToolBox
                 if (isBusy)
                     Thread.Sleep(50);
                 cancellationToken.ThrowIfCancellationRequested();
+                if (!isBusy)
+                {
+                    // Checked again where the slot is taken, so that two callers cannot both take
+                    // the last free one.
+                    lock (typeof(ConnectionLimiter))
+                    {
+                        isBusy = currentRunningConnections >= connectionsAllowedAtOnce;
+                        if (!isBusy)
+                            currentRunningConnections++;
+                    }
+                }
             } while (isBusy);
-
-            lock (typeof(ConnectionLimiter))
-            {
-                currentRunningConnections++;
-            }
         }
 
         /// <summary>

@@ -108,5 +108,29 @@ namespace ToolBox
       }
 
     } // of Extensions.TakeFromCurrent
+
+
+    /// <summary>
+    /// Throws <see cref="ArgumentNullException"/> when the value is null, else returns it to chain further checks.
+    /// </summary>
+    public static T ThrowIfArgumentNull<T> (this T @this, string paramName, string message)
+    {
+      if (@this == null)
+        throw new ArgumentNullException (paramName, message);
+
+      return @this;
+    } // of Extensions.ThrowIfArgumentNull
+
+
+    /// <summary>
+    /// Throws <see cref="ArgumentException"/> when the predicate holds for the value, else returns it.
+    /// </summary>
+    public static T ThrowIfInvalidArgument<T> (this T @this, Predicate<T> invalid, string paramName, string message)
+    {
+      if (invalid (@this))
+        throw new ArgumentException (message, paramName);
+
+      return @this;
+    } // of Extensions.ThrowIfInvalidArgument
   } // of Extensions
 } // of namespace Toolbox

@@ -8,7 +8,7 @@ using System.IO;
 
 namespace ToolBox
 {
-    public static class Extensions
+    public static partial class Extensions
     {
         public static double ElapsedmsExact(this System.Diagnostics.Stopwatch sw) {
             // Stopwatch.Frequency is a long, so the division by 1000 is done in integers before
@@ -147,19 +147,6 @@ namespace ToolBox
         }
 
         /// <summary>
-        /// Starts at enumerator.Current, so the caller must already have called MoveNext. On 1..5
-        /// positioned at 1, a count of 2 yields 1 and 2 and leaves Current at 3.
-        /// </summary>
-        public static IEnumerable<T> TakeFromCurrent<T>(this System.Collections.Generic.IEnumerator<T> enumerator, int count)
-        {
-            while (--count >= 0)
-            {
-                yield return enumerator.Current;
-                if (!enumerator.MoveNext()) break;
-            }
-        }
-
-        /// <summary>
         /// Groups by index divided by size: a size of 3 on 7 items gives [0..2], [3..5], [6].
         /// GroupBy buffers the whole source, and a size of 0 throws DivideByZeroException when
         /// enumerated.
@@ -169,21 +156,6 @@ namespace ToolBox
             return seq.Select((x, i) => new { Index = i, Value = x })
                    .GroupBy(x => x.Index / partitionSize)
                    .Select(x => x.Select(v => v.Value));
-        }
-
-        public static IEnumerable<TSource> DistinctBy<TSource, TKey>(this IEnumerable<TSource> source,
-            Func<TSource, TKey> keySelector)
-        {
-            var seenKeys = new HashSet<TKey>();
-            foreach (var element in source)
-            {
-                // Keeps the first element for each key, compared with default equality; evaluation
-                // is lazy.
-                if (seenKeys.Add(keySelector(element)))
-                {
-                    yield return element;
-                }
-            }
         }
 
         public static void SetValue(this System.Reflection.MemberInfo mi, object obj, object value)
