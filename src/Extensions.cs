@@ -45,7 +45,7 @@ namespace ToolBox
             {
                 result.Append(" --- Stacktrace: ");
                 result.Append(exception.StackTrace);
-                if (lastex != unrollex)
+                if (lastex != exception)
                 {
                     result.Append(" --- Stacktrace LastException: ");
                     result.Append(lastex.StackTrace);

@@ -150,10 +150,10 @@ namespace ToolBox
         public static string[] ValidImageFileExtensions()
         {
             // Each decoder lists its patterns as "*.jpg;*.jpeg"; joining and splitting flattens
-            // them to one entry per extension.
+            // them to one entry per extension, kept with its leading dot (".jpg").
             var extensions = String.Join(";", ImageCodecInfo.GetImageDecoders().Select(enc => enc.FilenameExtension.ToLowerInvariant()))
                  .Split(';');
-            return extensions.Select(extension => extension.Replace("*.", "")).ToArray();
+            return extensions.Select(extension => extension.Replace("*", "")).ToArray();
         }
     }
 }

@@ -17,9 +17,9 @@ namespace ToolBox
         {
         }
 
-        public void EncryptDict(Dictionary<TKey, TValue> dictionary) {
+        public byte[] EncryptDict(Dictionary<TKey, TValue> dictionary) {
             var ba = Serialization.ToBinXml(dictionary);
-            Encrypt(ba);
+            return Encrypt(ba);
         }
         public Dictionary<TKey, TValue> DecryptDict(byte[] data ) {
             // The data must come from Encrypt with the same key before it can be deserialized.

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
@@ -51,6 +52,14 @@ namespace ToolBox.Tests
             Assert.NotEqual(crypted, new CryptedContainer(key).Encrypt(Data));
             Assert.Equal(Data, new CryptedContainer(keyFile).Decrypt(crypted));
             File.Delete(keyFile);
+        }
+
+        [Fact]
+        public void EncryptsADictionaryAndDecryptsItBack()
+        {
+            var dictionary = new CryptedDictionary<string, int>(CryptedContainer.CreateNewKey());
+            var crypted = dictionary.EncryptDict(new Dictionary<string, int> { { "one", 1 }, { "two", 2 } });
+            Assert.Equal(new Dictionary<string, int> { { "one", 1 }, { "two", 2 } }, dictionary.DecryptDict(crypted));
         }
 
         [Fact]

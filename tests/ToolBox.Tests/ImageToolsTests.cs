@@ -44,6 +44,16 @@ namespace ToolBox.Tests
         }
 
         [Fact]
+        public void TellsImageFileNames()
+        {
+            Assert.Contains(".png", ImageTools.ValidImageFileExtensions());
+            Assert.True(ImageTools.HasFileValidImageExtension("a.JPG"));
+            Assert.True(ImageTools.HasFileValidImageExtension("b.png"));
+            Assert.False(ImageTools.HasFileValidImageExtension("c.txt"));
+            Assert.False(ImageTools.HasFileValidImageExtension(null));
+        }
+
+        [Fact]
         public void MimeTypeOfADrawingImage()
         {
             using (var bitmap = new Bitmap(2, 2))

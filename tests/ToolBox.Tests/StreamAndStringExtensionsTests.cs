@@ -45,6 +45,12 @@ namespace ToolBox.Tests
             var message = new Exception("outer", new InvalidOperationException("inner")).GetCompleteMessage(false);
             Assert.Equal("System.Exception: outer" + Environment.NewLine + "  System.InvalidOperationException: inner" + Environment.NewLine, message);
 
+            Exception thrown;
+            try { throw new Exception("outer", new InvalidOperationException("inner")); }
+            catch (Exception ex) { thrown = ex; }
+            Assert.Contains("LastException", thrown.GetCompleteMessage(true));
+            Assert.DoesNotContain("LastException", new Exception("alone").GetCompleteMessage(true));
+
             var target = new Target();
             typeof(Target).GetField("Field").SetValue(target, 5);
             typeof(Target).GetProperty("Property").SetValue(target, "p");
