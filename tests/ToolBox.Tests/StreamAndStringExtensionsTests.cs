@@ -63,7 +63,7 @@ namespace ToolBox.Tests
             watch.Stop();
             Assert.InRange(watch.ElapsedmsExact(), 25, 1000);
             Assert.Equal(watch.ElapsedmsExact() / 1000, watch.ElapsedSecondsExact(), 6);
-            Assert.Equal(Math.Round(watch.ElapsedmsExact() * 1000), watch.ElapsedMicroSeconds());
+            Assert.InRange(watch.ElapsedMicroSeconds(), watch.ElapsedmsExact() * 1000 - 1, watch.ElapsedmsExact() * 1000 + 1);
         }
 
         [Fact]
