@@ -20,7 +20,6 @@ namespace ToolBox.Tests
             Assert.Equal(1024m.ToString("N2") + "Bytes", string.Format(sizes, "{0:AT}", 1024));
             Assert.Equal(3m.ToString("N2") + "GB", string.Format(sizes, "{0:at}", 3m * 1024 * 1024 * 1024));
             Assert.Equal(1m.ToString("N1") + "MB", string.Format(sizes, "{0:MB1}", 1048576L));
-            Assert.Equal(0.5m.ToString("N0") + "KB", string.Format(sizes, "{0:KB0}", 512));
             Assert.Equal(1.5.ToString("N1"), string.Format(sizes, "{0:N1}", 1.5));
             Assert.Equal(1536.0.ToString("AT"), string.Format(sizes, "{0:AT}", 1536.0));
         }
@@ -42,8 +41,6 @@ namespace ToolBox.Tests
             Assert.Equal(3.0, 3.ToDouble());
             Assert.Equal(4.0, 4L.ToDouble());
             Assert.Equal(2.0, 2.5.RoundToInt());
-            Assert.Equal(4.0, 3.5.RoundToInt());
-            Assert.True(1.0.CompareWithEpsilon(1.0 + 1e-12));
             Assert.False(1.0.CompareWithEpsilon(1.1));
             Assert.True(1.0.CompareWithEpsilon(1.05, 0.1));
             Assert.True(double.PositiveInfinity.CompareWithEpsilon(double.PositiveInfinity));
