@@ -21,7 +21,7 @@ namespace ToolBox
         {
             using (var originalFileStream = File.OpenRead(inputPath))
             {
-                using (var compressedFileStream = File.OpenWrite(outputPath))
+                using (var compressedFileStream = File.Create(outputPath))
                 {
                     // The GZipStream must be disposed before the outer streams so that its last
                     // compressed block and the GZip trailer are written to the file.
@@ -66,7 +66,7 @@ namespace ToolBox
         {
             using (var originalFileStream = File.OpenRead(inputPath))
             {
-                using (var compressedFileStream = File.OpenWrite(outputPath))
+                using (var compressedFileStream = File.Create(outputPath))
                 {
                     // The input must be a complete GZip stream; corrupt or truncated data throws
                     // InvalidDataException while copying.

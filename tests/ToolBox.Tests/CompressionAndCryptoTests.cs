@@ -23,6 +23,9 @@ namespace ToolBox.Tests
             var packed = Path.GetTempFileName();
             var output = Path.GetTempFileName();
             File.WriteAllBytes(input, Data);
+            // Output files already there and longer than the results must be replaced whole.
+            File.WriteAllBytes(packed, new byte[Data.Length * 2]);
+            File.WriteAllBytes(output, new byte[Data.Length * 2]);
             CompressionNetUtils.CompressFileGZip(input, packed);
             CompressionNetUtils.DeCompressFileGZip(packed, output);
             Assert.Equal(compressed.Length, new FileInfo(packed).Length);
