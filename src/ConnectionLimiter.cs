@@ -40,24 +40,17 @@ namespace ToolBox
             // each pass, including the pass that finds a free slot.
             do
             {
+                cancellationToken.ThrowIfCancellationRequested();
+                // The slot is taken under the lock that finds it free, so that two callers cannot
+                // both take the last one.
                 lock (typeof(ConnectionLimiter))
                 {
                     isBusy = currentRunningConnections >= connectionsAllowedAtOnce;
+                    if (!isBusy)
+                        currentRunningConnections++;
                 }
                 if (isBusy)
                     Thread.Sleep(50);
-                cancellationToken.ThrowIfCancellationRequested();
-                if (!isBusy)
-                {
-                    // Checked again where the slot is taken, so that two callers cannot both take
-                    // the last free one.
-                    lock (typeof(ConnectionLimiter))
-                    {
-                        isBusy = currentRunningConnections >= connectionsAllowedAtOnce;
-                        if (!isBusy)
-                            currentRunningConnections++;
-                    }
-                }
             } while (isBusy);
         }
 
