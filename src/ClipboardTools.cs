@@ -41,10 +41,12 @@ namespace ToolBox
                 // Only the first dropped file is used; the others are ignored.
                 var filename = filenames.FirstOrDefault();
                 res = new MemoryStream();
-                var img = new Bitmap(filename);
-                // Always re-encoded as JPEG, whatever the source format. The method returns null
-                // when no file was dropped.
-                img.Save(res, ImageFormat.Jpeg);
+                using (var img = new Bitmap(filename))
+                {
+                    // Always re-encoded as JPEG, whatever the source format. The method returns
+                    // null when no file was dropped.
+                    img.Save(res, ImageFormat.Jpeg);
+                }
             }
             return res;
         }
@@ -62,14 +64,17 @@ namespace ToolBox
                 {
                     try
                     {
-                        var img = new Bitmap(filename);
-                        var format = GetMimeType(img);
-                        if (string.Compare(format, "image/unknown", StringComparison.CurrentCultureIgnoreCase) != 0)
-                            accepted = DragDropEffects.All;
+                        using (var img = new Bitmap(filename))
+                        {
+                            var format = GetMimeType(img);
+                            if (string.Compare(format, "image/unknown", StringComparison.CurrentCultureIgnoreCase) != 0)
+                                accepted = DragDropEffects.All;
+                        }
                     }
                     catch (Exception)
                     {
-                        accepted = DragDropEffects.All;
+                        // A file that does not load as a bitmap could not be dropped either.
+                        accepted = DragDropEffects.None;
                     }
                 }
             }

@@ -38,7 +38,7 @@ namespace ToolBox
     TimeSpan = -3,
     True = -4,
     False = -5,      // this is BOOL only encapsualated in the bit-field of the type (do not write any data)
-    ByteArray = -4
+    ByteArray = -6
   };
   /// <summary>
   /// The useful Win32 error modes. 

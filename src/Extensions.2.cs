@@ -36,7 +36,7 @@ namespace ToolBox
         do { avg++; } while (avg % 512 != 0);
         cycles = Kernel32.ReadCycleCounter();
       }
-      Debug.Assert (median > 0L);
+      Debug.Assert (median >= 0L);
 #endif
       return cycles;
 

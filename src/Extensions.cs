@@ -11,9 +11,9 @@ namespace ToolBox
     public static partial class Extensions
     {
         public static double ElapsedmsExact(this System.Diagnostics.Stopwatch sw) {
-            // Stopwatch.Frequency is a long, so the division by 1000 is done in integers before
-            // the conversion to double.
-            double factor = System.Diagnostics.Stopwatch.Frequency / 1000;
+            // Stopwatch.Frequency is a long, so it is divided by 1000.0 to keep the fraction of a
+            // frequency that is no multiple of 1000.
+            double factor = System.Diagnostics.Stopwatch.Frequency / 1000.0;
             return sw.ElapsedTicks / factor;
         }
         public static double ElapsedSecondsExact(this System.Diagnostics.Stopwatch sw) {
@@ -21,9 +21,9 @@ namespace ToolBox
             return sw.ElapsedTicks / factor;
         }
         public static long ElapsedMicroSeconds(this System.Diagnostics.Stopwatch sw) {
-            // Integer division as well: a frequency of 10,000,000 gives a factor of 10 ticks per
-            // microsecond.
-            double factor = System.Diagnostics.Stopwatch.Frequency / 1000000;
+            // Divided as a double as well: a frequency of 10,000,000 gives a factor of 10 ticks per
+            // microsecond, one of 3,579,545 a factor of 3.579545.
+            double factor = System.Diagnostics.Stopwatch.Frequency / 1000000.0;
             return Convert.ToInt64( Math.Round(sw.ElapsedTicks / factor));
         }
         public static string GetCompleteMessage(this System.Exception exception, bool addStackTrace) {
@@ -257,7 +257,7 @@ namespace ToolBox
         /// <returns>Stream</returns>
         public static Stream FromFile(this Stream stream, string filename)
         {
-            using (FileStream fs = new FileStream(filename, FileMode.Open))
+            using (FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read))
             {
                 fs.CopyTo(stream);
             }

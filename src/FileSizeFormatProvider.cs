@@ -105,7 +105,7 @@ namespace ToolBox
             {
                 return formattableArg.ToString(format, formatProvider);
             }
-            return arg.ToString();
+            return arg == null ? string.Empty : arg.ToString();
         }
 
     }

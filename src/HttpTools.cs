@@ -25,9 +25,10 @@ namespace ToolBox
                     // exception.
                     if (response.IsSuccessStatusCode)
                     {
-                        // A missing Content-Type header makes ContentType null here, so such
-                        // responses throw instead of returning null.
-                        if (response.Content.Headers.ContentType.MediaType.StartsWith("image/", StringComparison.OrdinalIgnoreCase))
+                        // A response without a Content-Type header counts as no image, so it
+                        // gives null as well.
+                        if (response.Content.Headers.ContentType != null &&
+                            response.Content.Headers.ContentType.MediaType.StartsWith("image/", StringComparison.OrdinalIgnoreCase))
                         {
                             var data = response.Content.ReadAsByteArrayAsync();
                             data.Wait(cancellationToken);
@@ -48,15 +49,17 @@ namespace ToolBox
                 {
                     if (response.IsSuccessStatusCode)
                     {
-                        if (response.Content.Headers.ContentType.MediaType.StartsWith("image/", StringComparison.OrdinalIgnoreCase))
+                        if (response.Content.Headers.ContentType != null &&
+                            response.Content.Headers.ContentType.MediaType.StartsWith("image/", StringComparison.OrdinalIgnoreCase))
                         {
                             var result = new System.Windows.Media.Imaging.BitmapImage();
                             result.BeginInit();
                             var data = response.Content.ReadAsStreamAsync();
                             data.Wait(cancellationToken);
-                            // The response stream is assigned before EndInit so the bitmap decodes
-                            // while the response is still open; Freeze then lets the image cross
-                            // threads.
+                            // OnLoad makes EndInit decode the whole image while the response is
+                            // still open, so the bitmap no longer needs the stream once it is
+                            // disposed; Freeze then lets the image cross threads.
+                            result.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
                             result.StreamSource = data.Result;
                             result.EndInit();
                             result.Freeze();
@@ -77,7 +80,8 @@ namespace ToolBox
                 {
                     if (response.IsSuccessStatusCode)
                     {
-                        if (response.Content.Headers.ContentType.MediaType.StartsWith("image/", StringComparison.OrdinalIgnoreCase))
+                        if (response.Content.Headers.ContentType != null &&
+                            response.Content.Headers.ContentType.MediaType.StartsWith("image/", StringComparison.OrdinalIgnoreCase))
                         {
                             var data = response.Content.ReadAsByteArrayAsync();
                             data.Wait(cancellationToken);
@@ -139,6 +143,7 @@ namespace ToolBox
                 using (var response = client.SendLimited(new HttpRequestMessage(HttpMethod.Head, uri), cancellationToken))
                 {
                     return response.IsSuccessStatusCode &&
+                        response.Content.Headers.ContentType != null &&
                         response.Content.Headers.ContentType.MediaType.StartsWith("image/", StringComparison.OrdinalIgnoreCase);
                 }
             }
@@ -193,18 +198,25 @@ namespace ToolBox
             string filename = filepath;
             if (PathEx.IsDirectory(filename))
             {
-                string name = System.IO.Path.GetFileName(uri);
+                // The query and the fragment are no part of the file name.
+                string name = System.IO.Path.GetFileName(uri?.Split('?', '#')[0]);
                 if (uri != null && name != null)
                 {
                     filename = System.IO.Path.Combine(filename, name);
                 }
             }
 
-            // The file is created or truncated before the download, so a failed request leaves an
-            // empty file and the path is still returned.
+            // The file is created or truncated before the download; when the request fails it is
+            // removed again and null is returned.
+            bool downloaded;
             using (var fs = new FileStream(filename, FileMode.Create))
             {
-                DownloadToStream(uri, fs, cancellationToken, credential);
+                downloaded = DownloadToStream(uri, fs, cancellationToken, credential);
+            }
+            if (!downloaded)
+            {
+                File.Delete(filename);
+                return null;
             }
 
             return filename;

@@ -33,6 +33,7 @@ namespace ToolBoxExample
 
             var files = args
                 .Select(arg => IsUrl(arg) ? HttpTools.DownloadToFile(arg, Environment.CurrentDirectory, CancellationToken.None) : arg)
+                .Where(path => path != null)
                 .Select(path => new FileInfo(path))
                 .Select(info => new ScoredFile { Name = info.Name, Size = info.Length, LastWriteTime = info.LastWriteTime })
                 .ToList();

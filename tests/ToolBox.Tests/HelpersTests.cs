@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Xunit;
 
 namespace ToolBox.Tests
@@ -22,6 +23,13 @@ namespace ToolBox.Tests
             Assert.Equal(1m.ToString("N1") + "MB", string.Format(sizes, "{0:MB1}", 1048576L));
             Assert.Equal(1.5.ToString("N1"), string.Format(sizes, "{0:N1}", 1.5));
             Assert.Equal(1536.0.ToString("AT"), string.Format(sizes, "{0:AT}", 1536.0));
+        }
+
+        [Fact]
+        public void EveryTypeCodeMarkerHasItsOwnValue()
+        {
+            var values = Enum.GetValues(typeof(TypeCodeEx)).Cast<TypeCodeEx>().ToList();
+            Assert.Equal(values.Count, values.Distinct().Count());
         }
 
         [Fact]

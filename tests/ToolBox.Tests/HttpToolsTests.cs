@@ -102,6 +102,9 @@ namespace ToolBox.Tests
             var file = HttpTools.DownloadToFile(baseUrl + "b.png", folder, token);
             Assert.Equal(Path.Combine(folder, "b.png"), file);
             Assert.Equal(Png, File.ReadAllBytes(file));
+            Assert.Equal(Path.Combine(folder, "c.png"), HttpTools.DownloadToFile(baseUrl + "c.png?size=2#top", folder, token));
+            Assert.Null(HttpTools.DownloadToFile(baseUrl + "missing", folder, token));
+            Assert.False(File.Exists(Path.Combine(folder, "missing")));
             Directory.Delete(folder, true);
 
             Assert.True(HttpTools.TestLink(baseUrl + "a.txt", token));

@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.IO;
 using System.Runtime.InteropServices;
 using Xunit;
@@ -11,6 +12,14 @@ namespace ToolBox.Tests
     {
         [DllImport("kernel32.dll")]
         static extern int GetErrorMode();
+
+        class FailureListener : TraceListener
+        {
+            public int Failures;
+            public override void Fail(string message, string detailMessage) { Failures++; }
+            public override void Write(string message) { }
+            public override void WriteLine(string message) { }
+        }
 
         [Fact]
         public void ErrorModeIsSetForTheScopeAndPutBack()
@@ -37,8 +46,20 @@ namespace ToolBox.Tests
         [Fact]
         public void CycleCounterDoesNotGoDown()
         {
-            var first = Extensions.ReadCycleCounter();
-            var second = Extensions.ReadCycleCounter(1);
+            // In Debug builds its Debug.Assert must hold for an even count of iterations too.
+            var failures = new FailureListener();
+            Trace.Listeners.Add(failures);
+            long first, second;
+            try
+            {
+                first = Extensions.ReadCycleCounter();
+                second = Extensions.ReadCycleCounter(1);
+            }
+            finally
+            {
+                Trace.Listeners.Remove(failures);
+            }
+            Assert.Equal(0, failures.Failures);
             Assert.NotEqual(0, first);
             Assert.True(second >= first);
         }

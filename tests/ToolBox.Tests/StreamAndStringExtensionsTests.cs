@@ -26,7 +26,10 @@ namespace ToolBox.Tests
             Assert.Equal(new byte[] { 3, 4 }, File.ReadAllBytes(file));
             Assert.Equal(4, stream.Position);
 
-            var read = new MemoryStream().FromFile(file);
+            Stream read;
+            // A file that another reader holds open can still be read.
+            using (File.OpenRead(file))
+                read = new MemoryStream().FromFile(file);
             Assert.Equal(0, read.Position);
             Assert.Equal(new byte[] { 3, 4 }, ((MemoryStream)read).ToArray());
             Assert.Equal(new byte[] { 3, 4 }, Extensions.MemStreamFromFile(file).ToArray());
