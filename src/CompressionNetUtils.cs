@@ -64,15 +64,15 @@ namespace ToolBox
         /// <param name="outputPath">Der Name der dekomprimierten output-Datei</param>
         public static void DeCompressFileGZip(string inputPath, string outputPath)
         {
-            using (var originalFileStream = File.OpenRead(inputPath))
+            using (var compressedFileStream = File.OpenRead(inputPath))
             {
-                using (var compressedFileStream = File.Create(outputPath))
+                using (var decompressedFileStream = File.Create(outputPath))
                 {
                     // The input must be a complete GZip stream; corrupt or truncated data throws
                     // InvalidDataException while copying.
-                    using (var decompressionStream = new GZipStream(originalFileStream, CompressionMode.Decompress))
+                    using (var decompressionStream = new GZipStream(compressedFileStream, CompressionMode.Decompress))
                     {
-                        decompressionStream.CopyTo(compressedFileStream);
+                        decompressionStream.CopyTo(decompressedFileStream);
                     }
                 }
             }
@@ -85,19 +85,19 @@ namespace ToolBox
         /// <returns>Der ByteStrom der dekomprimierten Daten</returns>
         public static byte[] DeCompressBytesGZip(byte[] data)
         {
-            using (var originalDataStream = new MemoryStream(data))
+            using (var compressedDataStream = new MemoryStream(data))
             {
-                using (var compressedDataStream = new MemoryStream())
+                using (var decompressedDataStream = new MemoryStream())
                 {
                     // Same rule as for files: the data must be a complete GZip stream or the copy
                     // throws InvalidDataException.
-                    using (var decompressionStream = new GZipStream(originalDataStream, CompressionMode.Decompress))
+                    using (var decompressionStream = new GZipStream(compressedDataStream, CompressionMode.Decompress))
                     {
-                        decompressionStream.CopyTo(compressedDataStream);
+                        decompressionStream.CopyTo(decompressedDataStream);
                     }
                     // The result holds everything decompressed so far; the GZipStream has already
                     // been closed at this point.
-                    return compressedDataStream.ToArray();
+                    return decompressedDataStream.ToArray();
                 }
             }
         }
