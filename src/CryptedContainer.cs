@@ -29,14 +29,14 @@ namespace ToolBox
             var transform = alg.CreateEncryptor();
             var dataCrypted = transform.TransformFinalBlock(data, 0, data.Length);
 
-            var fs = new MemoryStream();
+            var ms = new MemoryStream();
             // The IV is prefixed so Decrypt can recover it. With the default CBC mode and PKCS7
             // padding, 20 bytes of data become 16 IV bytes plus 32 ciphertext bytes, 48 in all.
-            fs.Write(alg.IV, 0, alg.IV.Length);
-            fs.Write(dataCrypted, 0, dataCrypted.Length);
-            fs.Flush();
+            ms.Write(alg.IV, 0, alg.IV.Length);
+            ms.Write(dataCrypted, 0, dataCrypted.Length);
+            ms.Flush();
 
-            return fs.ToArray();
+            return ms.ToArray();
         }
 
         public byte[] Decrypt(byte[] dataCrypted)
@@ -47,10 +47,8 @@ namespace ToolBox
             // data throws CryptographicException.
             alg.IV = dataCrypted.Take(alg.IV.Length).ToArray();
 
-            var encrypt = alg.CreateDecryptor();
-            var data = encrypt.TransformFinalBlock(dataCrypted, alg.IV.Length, dataCrypted.Length - alg.IV.Length);
-
-            return data;
+            var transform = alg.CreateDecryptor();
+            return transform.TransformFinalBlock(dataCrypted, alg.IV.Length, dataCrypted.Length - alg.IV.Length);
         }
 
         //optimal Länge des keys siehe MSDN
