@@ -12,7 +12,7 @@ namespace ToolBox
     public class Scorer<T>
     {
         /// <summary>
-        /// Criteria and their source members share one index; columsCompObjects keeps that order.
+        /// Criteria and their source members share one index; columnMembers keeps that order.
         /// </summary>
         List<ICriterion> columns = new List<ICriterion>();
         Dictionary<string, MemberInfo> columnsMI = new Dictionary<string, MemberInfo>();
@@ -57,7 +57,7 @@ namespace ToolBox
                 throw new Exception("No scoring criteria declared, call Scorer<T>.AddCriterion first");
 
             // find all criterie members once
-            List<MemberInfo> columsCompObjects = new List<MemberInfo>();
+            List<MemberInfo> columnMembers = new List<MemberInfo>();
             foreach (var c in columns)
             {
                 MemberInfo mi = null;
@@ -78,7 +78,7 @@ namespace ToolBox
                     }
                 }
 
-                columsCompObjects.Add(mi);
+                columnMembers.Add(mi);
             }
             if (setScoreValue == null)
             {
@@ -95,23 +95,23 @@ namespace ToolBox
             }
 
             // get all items in here
-            var items2 = items.ToList();
+            var itemList = items.ToList();
             // An empty list leaves everything untouched, and no preview runs.
-            if (!items2.Any())
+            if (!itemList.Any())
                 return;
 
             // fill the table with raw criteria values 
-            var values = new object[items2.Count, columns.Count];
-            for (int i = 0; i < items2.Count; i++)
+            var values = new object[itemList.Count, columns.Count];
+            for (int i = 0; i < itemList.Count; i++)
             {
-                var item = items2[i];
-                for (int j = 0; j < columsCompObjects.Count; j++)
+                var item = itemList[i];
+                for (int j = 0; j < columnMembers.Count; j++)
                 {
                     var column = columns[j];
                     // Items a criterion skips keep a null value, which PreviewValues sees as null.
                     if (column.HandleItem == null || column.HandleItem(item))
                     {
-                        var mi = columsCompObjects[j];
+                        var mi = columnMembers[j];
                         if (mi != null)
                             values[i, j] = GetValue(item, mi);
                         else
@@ -126,13 +126,13 @@ namespace ToolBox
                 var column = columns[col];
                 // Every criterion must see all values before scoring, since scores depend on the
                 // range found here.
-                column.PreviewValues(TransposeArray<object>(values, col), items2);
+                column.PreviewValues(GetColumn<object>(values, col), itemList);
             }
 
             // pass 2: score each item and set Score member in item to result score
-            for (int i = 0; i < items2.Count; i++)
+            for (int i = 0; i < itemList.Count; i++)
             {
-                var item = items2[i];
+                var item = itemList[i];
                 double mysum = 0d;
                 double myweightSum = 0d;
 
@@ -181,15 +181,15 @@ namespace ToolBox
         }
 
         /// <summary>
-        /// Yields column `row` of the table, one value per item.
+        /// Yields the given column of the table, one value per item.
         /// </summary>
-        private static IEnumerable<TArr> TransposeArray<TArr>(TArr[,] input, int row)
+        private static IEnumerable<TArr> GetColumn<TArr>(TArr[,] input, int column)
         {
             for (int i = 0; i < input.GetLength(0); i++)
-                yield return input[i, row];
+                yield return input[i, column];
         }
 
-        private static IEnumerable<TArr> TransposeArray2<TArr>(TArr[,] input, int row)
+        private static IEnumerable<TArr> GetRow<TArr>(TArr[,] input, int row)
         {
             for (int i = 0; i < input.GetLength(1); i++)
                 yield return input[row, i];
