@@ -39,8 +39,8 @@ namespace ToolBox
             double result = 0d;
             // The raw value is converted to T before lookup, so e.g. a long 3 can match an int key
             // 3.
-            T intVal = (T)Convert.ChangeType(value, typeof(T));
-            if (itemValues.TryGetValue(intVal, out result))
+            T key = (T)Convert.ChangeType(value, typeof(T));
+            if (itemValues.TryGetValue(key, out result))
             {
                 return result;
             }

@@ -67,15 +67,15 @@ namespace ToolBox
                 return ScoreForNullValue;
             }
 
-            double intVal = ConvertValue(value);
+            double numericValue = ConvertValue(value);
             double result = 1d;
             // Zero or negative range gives every value 1.
             if (range > 0d)
             {
                 if (Ascending)
-                    result = (intVal - min.Value) / range;
+                    result = (numericValue - min.Value) / range;
                 else
-                    result = (max.Value - intVal) / range;
+                    result = (max.Value - numericValue) / range;
                 // Values outside preset bounds are clamped, e.g. min 0, max 10, value 15 scores 1.
                 result = Math.Min(1d, result);
                 result = Math.Max(0d, result);
