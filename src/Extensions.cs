@@ -236,7 +236,7 @@ namespace ToolBox
                 int count = 0;
                 do
                 {
-                    count = stream.Read(bytes, 0, 100);
+                    count = stream.Read(bytes, 0, bytes.Length);
                     if (count > 0)
                         fileStream.Write(bytes, 0, count);
                 } while (count > 0);
