@@ -63,8 +63,7 @@ namespace ToolBox
 
             string[] relative = new string[baseDirs.Count];
             baseDirs.CopyTo(relative, 0);
-            string result = String.Join(Path.DirectorySeparatorChar.ToString(), relative);
-            return result;
+            return String.Join(Path.DirectorySeparatorChar.ToString(), relative);
         }
 
         //
@@ -100,8 +99,7 @@ namespace ToolBox
 
             // Goes through the absolute path so the new path is relative to NewBasePath.
             string absolutePath = ExpandRelativePath(OldBasePath, RelativePath);
-            string newRelPath = RelativePathTo(NewBasePath, absolutePath);
-            return newRelPath;
+            return RelativePathTo(NewBasePath, absolutePath);
         }
 
         //
