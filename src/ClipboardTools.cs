@@ -100,7 +100,6 @@ namespace ToolBox
                 var encoder = new JpegBitmapEncoder();
                 encoder.Frames.Add(BitmapFrame.Create(Clipboard.GetImage()));
 
-                res = new MemoryStream();
                 encoder.Save(res);
             }
             return res;
