@@ -36,7 +36,7 @@ namespace ToolBox
                 return ScoreForNullValue;
             }
 
-            double result = 0d;
+            double result;
             // The raw value is converted to T before lookup, so e.g. a long 3 can match an int key
             // 3.
             T key = (T)Convert.ChangeType(value, typeof(T));

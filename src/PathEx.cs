@@ -168,9 +168,7 @@ namespace ToolBox
         //
         public static string GetUserAppDataPath(bool CreateDir)
         {
-            string result = String.Empty;
-
-            result = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+            string result = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
             Assembly assembly = Assembly.GetEntryAssembly();        // GetEntryAssembly = exe, GetExecutingAssembly = dll
 
             if (assembly != null)
